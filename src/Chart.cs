@@ -156,8 +156,6 @@ namespace MSReportingTest
             // Needed so the default namespace declaration on Report can be written.
             tw.Namespaces = true;
 
-            int intFieldCount = dataSource.Columns.Count;
-
             try
             {
                 // Written by hand instead of WriteStartDocument. That call would take its encoding
@@ -180,42 +178,7 @@ namespace MSReportingTest
                 tw.WriteString("8.5in");
                 tw.WriteEndElement();
 
-                tw.WriteStartElement("DataSources");
-                tw.WriteStartElement("DataSource");
-                // The data source, the data set and DataSourceName all use the DataSet's name.
-                // This is the name a ReportDataSource must use to bind.
-                tw.WriteAttributeString("Name", null, dataSource.DataSet.DataSetName);
-                tw.WriteStartElement("ConnectionProperties");
-                tw.WriteElementString("DataProvider", "Oracle");
-                tw.WriteElementString("ConnectString", "ItsaSecret");
-                tw.WriteElementString("IntegratedSecurity", "true");
-                tw.WriteEndElement();
-                tw.WriteEndElement();
-                tw.WriteEndElement();
-
-                tw.WriteStartElement("DataSets");
-                tw.WriteStartElement("DataSet");
-                tw.WriteAttributeString("Name", null, dataSource.DataSet.DataSetName);
-                tw.WriteStartElement("Query");
-                tw.WriteElementString("DataSourceName", dataSource.DataSet.DataSetName);
-                tw.WriteElementString("CommandType", "Text");
-                tw.WriteElementString("CommandText", "wouldntyouliketoknow");
-                tw.WriteElementString("Timeout", "30");
-                tw.WriteEndElement();
-
-                tw.WriteStartElement("Fields");
-                // One Field per table column, with both the name and the DataField upper-cased, so
-                // expressions refer to upper-case names.
-                for (int intReportField = 0; intReportField < intFieldCount; intReportField++)
-                {
-                    tw.WriteStartElement("Field");
-                    tw.WriteAttributeString("Name", null, dataSource.Columns[intReportField].ColumnName.ToUpper());
-                    tw.WriteElementString("DataField", null, dataSource.Columns[intReportField].ColumnName.ToUpper());
-                    tw.WriteEndElement();
-                }
-                tw.WriteEndElement();
-                tw.WriteEndElement();
-                tw.WriteEndElement();
+                WriteDataSources(tw, dataSource);
 
                 tw.WriteStartElement("", "Body", null);
                 tw.WriteStartElement("", "ReportItems", null);
@@ -400,6 +363,51 @@ namespace MSReportingTest
             {
                 tw.Close();
             }
+        }
+
+        /// <summary>
+        /// Writes the DataSources and DataSets blocks, with one Field per column of dataSource.
+        /// </summary>
+        internal static void WriteDataSources(XmlTextWriter tw, DataTable dataSource)
+        {
+            int intFieldCount = dataSource.Columns.Count;
+
+            tw.WriteStartElement("DataSources");
+            tw.WriteStartElement("DataSource");
+            // The data source, the data set and DataSourceName all use the DataSet's name.
+            // This is the name a ReportDataSource must use to bind.
+            tw.WriteAttributeString("Name", null, dataSource.DataSet.DataSetName);
+            tw.WriteStartElement("ConnectionProperties");
+            tw.WriteElementString("DataProvider", "Oracle");
+            tw.WriteElementString("ConnectString", "ItsaSecret");
+            tw.WriteElementString("IntegratedSecurity", "true");
+            tw.WriteEndElement();
+            tw.WriteEndElement();
+            tw.WriteEndElement();
+
+            tw.WriteStartElement("DataSets");
+            tw.WriteStartElement("DataSet");
+            tw.WriteAttributeString("Name", null, dataSource.DataSet.DataSetName);
+            tw.WriteStartElement("Query");
+            tw.WriteElementString("DataSourceName", dataSource.DataSet.DataSetName);
+            tw.WriteElementString("CommandType", "Text");
+            tw.WriteElementString("CommandText", "wouldntyouliketoknow");
+            tw.WriteElementString("Timeout", "30");
+            tw.WriteEndElement();
+
+            tw.WriteStartElement("Fields");
+            // One Field per table column, with both the name and the DataField upper-cased, so
+            // expressions refer to upper-case names.
+            for (int intReportField = 0; intReportField < intFieldCount; intReportField++)
+            {
+                tw.WriteStartElement("Field");
+                tw.WriteAttributeString("Name", null, dataSource.Columns[intReportField].ColumnName.ToUpper());
+                tw.WriteElementString("DataField", null, dataSource.Columns[intReportField].ColumnName.ToUpper());
+                tw.WriteEndElement();
+            }
+            tw.WriteEndElement();
+            tw.WriteEndElement();
+            tw.WriteEndElement();
         }
         #endregion
 
