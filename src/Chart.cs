@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using System.Data;
+using System.Globalization;
 using System.Xml;
 using System.IO;
 
@@ -218,9 +219,9 @@ namespace MSReportingTest
                 tw.WriteEndElement();
 
                 tw.WriteStartElement("", "Height", null);
-                // The number is formatted with the current culture. The Body height below uses the
-                // same value, so the body is as tall as the chart.
-                tw.WriteString(ChartHeight + " in");
+                // The number is formatted with the invariant culture, so the decimal mark is a point.
+                // The Body height below uses the same value, so the body is as tall as the chart.
+                tw.WriteString(ChartHeight.ToString(CultureInfo.InvariantCulture) + " in");
                 tw.WriteEndElement();
                 tw.WriteStartElement("", "PointWidth", null);
                 tw.WriteString("0");
@@ -329,7 +330,7 @@ namespace MSReportingTest
                 tw.WriteEndElement();
                 tw.WriteEndElement();
                 tw.WriteStartElement("", "Height", null);
-                tw.WriteString(ChartHeight + " in");
+                tw.WriteString(ChartHeight.ToString(CultureInfo.InvariantCulture) + " in");
                 tw.WriteEndElement();
                 tw.WriteEndElement();
                 tw.WriteStartElement("", "LeftMargin", null);

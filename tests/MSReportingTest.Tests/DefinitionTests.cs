@@ -1,7 +1,9 @@
 using System;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Xml;
 using Xunit;
 
@@ -76,13 +78,24 @@ namespace MSReportingTest.Tests
             {
                 XmlNamespaceManager ns;
                 XmlDocument doc = Read(new Chart(ChartType.Column, Sales(regions), "Sales", "Region", "Amount").GetRdlcStream(), out ns);
-                return double.Parse(doc.SelectSingleNode("//r:Chart/r:Height", ns).InnerText.Replace(" in", ""));
+                return double.Parse(doc.SelectSingleNode("//r:Chart/r:Height", ns).InnerText.Replace(" in", ""), CultureInfo.InvariantCulture);
             };
             string[] sixtyTwo = Enumerable.Range(0, 62).Select(i => "R" + i).ToArray();
 
             Assert.Equal(5, height(sixtyTwo));
             // Values equal but for case count once.
             Assert.Equal(5.04, height(sixtyTwo.Concat(new[] { "X", "x" }).ToArray()), 6);
+            // A comma decimal mark in the current culture still writes a point.
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(5.04, height(sixtyTwo.Concat(new[] { "X" }).ToArray()), 6);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]
